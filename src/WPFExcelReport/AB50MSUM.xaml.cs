@@ -34,6 +34,7 @@ namespace WPFExcelReport
         private DataRow dwUI;
         private DataTable tableUI;
         private string LASTINVDATE;
+        private DatePicker dateChooser;
 
         public INTEXDataSet setUI
         {
