@@ -23,10 +23,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         public Workbook Open(string Filename)
         {
-            if (!File.Exists(Filename))
-            {
-                throw new FileNotFoundException("Excel cannot find the workbook.", Filename);
-            }
             Workbook workbook = new Workbook(Path.GetFullPath(Filename));
             Add(workbook);
             return workbook;
