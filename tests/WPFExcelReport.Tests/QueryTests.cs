@@ -20,7 +20,7 @@ namespace WPFExcelReport.Tests
         }
 
         /// <summary>Makes a small database and queries 2026-11 the way the screen does (SetUp, btnQuery_Click).</summary>
-        public static INTEXDataSet Query(string start = "20261101", string end = "20261130")
+        public static INTEXDataSet Query(string start = "20261101")
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
             IntexReptServBLClient proxy = new IntexReptServBLClient(file);
@@ -60,7 +60,7 @@ namespace WPFExcelReport.Tests
             tableUI.Columns.Add("WBENTDATE", typeof(string));
             DataRow dwUI = tableUI.NewRow();
             dwUI["WBSRTDATE"] = start;
-            dwUI["WBENTDATE"] = end;
+            dwUI["WBENTDATE"] = "20261130";
 
             INTEXDataSet setUI = new INTEXDataSet();
             setUI.Merge(data.BuildWBBST(dwUI));
@@ -84,6 +84,12 @@ namespace WPFExcelReport.Tests
             return setUI.Tables["AB50OUTPUT"].Select("LSLIEFNR = '" + code + "'")[0];
         }
 
+        /// <summary>G10KGORDERS, LOTDORDERS, MAXLESSDAYS, OTDORDERS, GOTDORDERS, MAXDELAYDAYS.</summary>
+        private static object[] Counters(DataRow row)
+        {
+            return new[] { row["G10KGORDERS"], row["LOTDORDERS"], row["MAXLESSDAYS"], row["OTDORDERS"], row["GOTDORDERS"], row["MAXDELAYDAYS"] };
+        }
+
         [Fact]
         public void QueryTotalsTheRangeOrdersPerSupplier()
         {
@@ -97,16 +103,14 @@ namespace WPFExcelReport.Tests
             Assert.Equal(4, s1["BATCHES"]);
             Assert.Equal(52.0, (double)s1["SUBQTY"], 6);
             Assert.Equal(50.2, (double)s1["SUBYIELDQTY"], 6);
-            Assert.Equal(new object[] { 3, 1, 5, 1, 1, 7 },
-                new[] { s1["G10KGORDERS"], s1["LOTDORDERS"], s1["MAXLESSDAYS"], s1["OTDORDERS"], s1["GOTDORDERS"], s1["MAXDELAYDAYS"] });
+            Assert.Equal(new object[] { 3, 1, 5, 1, 1, 7 }, Counters(s1));
 
             // A supplier first seen with an order under 10 kg keeps it.
             DataRow s2 = Supplier(setUI, "S002");
             Assert.Equal("华美染厂", s2["FACTORY"]);
             Assert.Equal(2, s2["BATCHES"]);
             Assert.Equal(38.0, (double)s2["SUBQTY"], 6);
-            Assert.Equal(new object[] { 1, 1, 3, 0, 0, 0 },
-                new[] { s2["G10KGORDERS"], s2["LOTDORDERS"], s2["MAXLESSDAYS"], s2["OTDORDERS"], s2["GOTDORDERS"], s2["MAXDELAYDAYS"] });
+            Assert.Equal(new object[] { 1, 1, 3, 0, 0, 0 }, Counters(s2));
 
             // An order whose supplier has no LIEFDAT row is totalled under an empty supplier.
             DataRow none = Supplier(setUI, "");
