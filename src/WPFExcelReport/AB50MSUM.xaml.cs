@@ -290,6 +290,7 @@ namespace WPFExcelReport
                 //设定好m_rpt的dsSource（IntexDataSet）
                 m_rpt.dsSource = setUI;
                 m_rpt.PrintType = PrintType;
+                m_rpt.startDate = dwUI["WBSRTDATE"].ToString();
                 m_rpt.exAgent = m_DataX.exAgent;
                 
                 m_rpt.WriteExcelReport("EXCEL");
@@ -637,6 +638,8 @@ namespace WPFExcelReport
         private string Standard = "AB50MSUM";
         //准备写入Excel的路径和文件名
         private string filePath = @"C:\intex.w\Report\ZENVAREL\ZENVARELProduction.xls";
+        //查询的起始日期(yyyyMMdd)，目标文件和sheet按它的年月命名
+        public string startDate = "";
         
         //无参构造方法
         public AB50MSUMReport ()
@@ -725,13 +728,13 @@ namespace WPFExcelReport
             exAgent.Company = strCompany;
             exAgent.strExcelFile = strExcelFile;
 
-            string year = System.DateTime.Now.Year.ToString();
-            // The target file is named after the current year and the sheet after the current
-            // month, not after the queried range. So a query for an earlier month is written to
-            // this month's sheet.
+            // The target file is named after the queried start year and the sheet after its
+            // month, as SUMYEAR and SUMMONTH are. Before any query the current month is used.
+            string yearMonth = startDate.Length >= 6 ? startDate.Substring(0, 6) : System.DateTime.Now.ToString("yyyyMM");
+            string year = yearMonth.Substring(0, 4);
             fileName = "Production\\染纱\\染纱月份统计"+ year + ".xls";
 
-            TempWorksheetName = Right("00" + System.DateTime.Now.Month.ToString(), 2) + "月份";
+            TempWorksheetName = Right(yearMonth, 2) + "月份";
             // The new sheet is copied from the template sheet AB50OUTPUT before any cells are
             // filled.
             exAgent.CreateNewSheet(fileName, origWorksheetName, TempWorksheetName);

@@ -23,14 +23,14 @@ namespace WPFExcelReport.Tests
 
         private readonly string home = Environment.CurrentDirectory;
         private readonly string workbookPath;
-        private readonly string sheetName = DateTime.Now.Month.ToString("00") + "月份";
+        private readonly string sheetName = "11月份";
 
         public ReportTests()
         {
             string report = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "C:", "intex.w", "Report", "ZENVAREL");
             Directory.CreateDirectory(report);
             File.Copy(Path.Combine(home, "Report", "ZENVAREL", "ZENVARELProduction.xls"), Path.Combine(report, "ZENVARELProduction.xls"));
-            workbookPath = Path.Combine(report, "Production", "染纱", "染纱月份统计" + DateTime.Now.Year + ".xls");
+            workbookPath = Path.Combine(report, "Production", "染纱", "染纱月份统计2026.xls");
             Environment.CurrentDirectory = Path.Combine(report, "..", "..", "..", "..");
         }
 
@@ -46,6 +46,7 @@ namespace WPFExcelReport.Tests
             AB50MSUMReport m_rpt = new AB50MSUMReport(dicParamater);
             m_rpt.dsSource = setUI;
             m_rpt.PrintType = printType;
+            m_rpt.startDate = "20261101";
             m_rpt.exAgent = m_DataX.exAgent;
             m_rpt.WriteExcelReport("EXCEL");
             return m_DataX;
@@ -65,7 +66,7 @@ namespace WPFExcelReport.Tests
         }
 
         [Fact]
-        public void ExcelReportWritesTheMonthSheetOfThisYearsWorkbook()
+        public void ExcelReportWritesTheQueriedMonthSheetOfItsYearsWorkbook()
         {
             AB50MSUMData data = GenerateReport("JustExcel", QueryTests.Query());
 
