@@ -509,8 +509,8 @@ namespace WPFExcelReport
                         dtTemp["LSLIEFNR"] = tmpLSLIEFNR;
                         dtTemp["FACTORY"] = tmpFACTORY;
                         // Counters go through Convert.ToInt16, so a supplier count above 32767
-                        // throws OverflowException. The catch then returns the result set built so
-                        // far, which is still empty.
+                        // throws OverflowException. The query then fails: no totals are returned and
+                        // the status reports the failure.
                         dtTemp["BATCHES"] = System.Convert.ToInt16(dtTemp["BATCHES"].ToString()) + 1;
                         dtTemp["SUBQTY"] = System.Convert.ToDouble(dtTemp["SUBQTY"].ToString()) + tmpABPSOLLMENGE5;
                         dtTemp["SUBYIELDQTY"] = System.Convert.ToDouble(dtTemp["SUBYIELDQTY"].ToString()) + (0.01) * System.Convert.ToDouble(dwRow["ABPEAKG"].ToString());
@@ -585,6 +585,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ex.StackTrace, ex);
+                throw;
             }
 
 
@@ -618,6 +619,7 @@ namespace WPFExcelReport
             catch (Exception ex)
             {
                 Tracer.Error(ABPOS + ex.StackTrace, ex);
+                EventDispatcher.Instance.RaiseStatus("查询失败：" + ex.Message, StatusEventType.LoadingCompleted);
             }
            //返回这个结果
             return resultDataSet;
