@@ -71,45 +71,45 @@ namespace WPFExcelReport
         {
             try
             {
-                //1.继承基础类中的SetUp方法
+                //继承基础类中的SetUp方法
                 base.SetUp(dicParamater);
-                //2.调用InitializeComponent()方法
+                //调用InitializeComponent()方法
                 this.InitializeComponent();
-                //3.把参数赋给dicParamater，得到用户登录时派发的用户名和相关信息 
+                //把参数赋给dicParamater，得到用户登录时派发的用户名和相关信息 
                 this.dicParamater = dicParamater;
 
                 // Both keys must be present in the dictionary. A missing key throws, and the catch
                 // only logs it, leaving OracleDB and m_Data unset.
                 this.OracleDB = (OracleConnection)dicParamater["OracleDB"];
                 this.proxy = (IntexReptServBLClient)dicParamater["proxy"];
-                //4.取得OracleDB中的命令行
+                //取得OracleDB中的命令行
                 orlReadCommand = OracleDB.CreateCommand();
                 //定义了一个查询参数OrdNum
                 orlReadCommand.Parameters.Add("OrdNum", OracleType.NVarChar).Value = "";
 
-                //5.实例化AB50MSUMData类
+                //实例化AB50MSUMData类
                 m_Data = new AB50MSUMData();
-                //6.把连接和proxy传给m_Data
+                //把连接和proxy传给m_Data
                 m_Data.OracleDB = this.OracleDB;
                 m_Data.proxy = this.proxy;
 
-                //7.实例化内存table类
+                //实例化内存table类
                 tableUI = new DataTable("UIData");
-                //8.定义tableUI表中的列：WBSRTDATE 及 WBENTDATE
+                //定义tableUI表中的列：WBSRTDATE 及 WBENTDATE
                 tableUI.Columns.Add("WBSRTDATE", typeof(string));
                 tableUI.Columns.Add("WBENTDATE", typeof(string));
 
-                //9.把当前的系统时间的四位年份赋值到txtBYEAR.Text中
+                //把当前的系统时间的四位年份赋值到txtBYEAR.Text中
                 txtBYEAR.Text = System.DateTime.Now.Year.ToString();
-                //10.把当前系统时间对应的月份赋值到txtBMONTH.Text中，月份为二位数
+                //把当前系统时间对应的月份赋值到txtBMONTH.Text中，月份为二位数
                 txtBMONTH.Text = m_Data.Right("00" + System.DateTime.Now.Month.ToString(), 2);
-                //11.把txtBDAY.Text设置为"01"，起始时间默认从当月的1号开始
+                //把txtBDAY.Text设置为"01"，起始时间默认从当月的1号开始
                 txtBDAY.Text = "01";
-                //12.把系统时间的月份赋值给txtEMONTH.Text
+                //把系统时间的月份赋值给txtEMONTH.Text
                 txtEMONTH.Text = m_Data.Right("00" + System.DateTime.Now.Month.ToString(), 2);
-                //13.把系统时间的年份赋值给txtEYEAR.Text
+                //把系统时间的年份赋值给txtEYEAR.Text
                 txtEYEAR.Text = System.DateTime.Now.Year.ToString();
-                //14.把当月的最后一天赋值给txtEDAY.Text
+                //把当月的最后一天赋值给txtEDAY.Text
                 txtEDAY.Text = System.DateTime.DaysInMonth(System.DateTime.Now.Year, System.DateTime.Now.Month).ToString() ;
 
                 flagRegenerateLastMonthData = false;
@@ -126,30 +126,30 @@ namespace WPFExcelReport
         {
             try
             {
-                //25.把记录数设置为0，表示从0开始
+                //把记录数设置为0，表示从0开始
                 finishedcount = 0;
 
-                //27.清空setUI
+                //清空setUI
                 setUI.Clear();
                 setUI.AcceptChanges();
 
-                //28.起始年份
+                //起始年份
                 String fYear = txtBYEAR.Text.ToString();
-                //29.起始月份
+                //起始月份
                 String fMonth = m_Data.Right("00" + txtBMONTH.Text.ToString(), 2);
-                //30.起始日
+                //起始日
                 String fDay = m_Data.Right("00" + txtBDAY.Text.ToString(), 2);
 
-                //31.同上，赋值年、月、日给tYear、tMonth、tDay变量
+                //同上，赋值年、月、日给tYear、tMonth、tDay变量
                 String tYear = txtEYEAR.Text.ToString();
                 String tMonth = m_Data.Right("00" + txtEMONTH.Text.ToString(), 2);
                 String tDay = m_Data.Right("00" + txtEDAY.Text.ToString(), 2);
 
-                //32.将年、月、日组合为yyyyMMdd，并赋值给起始变量(WBSRTDATE)和终止变量(WBENTDATE)
+                //将年、月、日组合为yyyyMMdd，并赋值给起始变量(WBSRTDATE)和终止变量(WBENTDATE)
                 String startDate = fYear + m_Data.Right("00" + fMonth, 2) + m_Data.Right("00" + fDay.ToString(),2 );
                 String endDate = tYear + m_Data.Right("00" + tMonth, 2) + m_Data.Right("00" + tDay.ToString(),2 );
 
-                //33.把查询条件赋值给dwUI
+                //把查询条件赋值给dwUI
                 dwUI["WBSRTDATE"] = startDate;
                 dwUI["WBENTDATE"] = endDate;
  
@@ -157,7 +157,7 @@ namespace WPFExcelReport
 
                 using (LongOperation op = new LongOperation(this, "读取符合条件的记录"))
                 {
-                    //36.调用AB50MSUMData.BuildWBBST()方法，取得查询结果数据集
+                    //调用AB50MSUMData.BuildWBBST()方法，取得查询结果数据集
                     setResult = m_Data.BuildWBBST(dwUI);
 
                     setUI.Merge(setResult);
@@ -183,7 +183,7 @@ namespace WPFExcelReport
         {
             try
             {
-                //23.dwUI是DataRow类型，存放从UI中输入的查询条件
+                //dwUI是DataRow类型，存放从UI中输入的查询条件
                 dateChooser = (DatePicker)this.FindName("DateChooser");
 
                 dwUI = tableUI.NewRow();
