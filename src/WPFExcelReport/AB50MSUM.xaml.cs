@@ -390,8 +390,8 @@ namespace WPFExcelReport
                     DateTime dateLIEFDAT;
                     DateTime dateERLDAT;
 
-                    //HasABPOS：交期有值；HasERLDAT：入库日期有值；HasDE10：供应商已存在统计行
-                    bool HasABPOS = false, HasERLDAT = false, HasDE10 = false ;
+                    //HasLIEFDAT：交期有值；HasERLDAT：入库日期有值；HasSupplierRow：供应商已存在统计行
+                    bool HasLIEFDAT = false, HasERLDAT = false, HasSupplierRow = false ;
 
                     //定义了一个内存临时表对象tempTable
                     DataTable tempTable = null;
@@ -406,7 +406,7 @@ namespace WPFExcelReport
                     tbAB50OUTPUT.Clear();
 
                     tmpABPLIEFDAT = "";tmpLSLIEFNR="";tmpFACTORY="";
-                    HasABPOS = false;
+                    HasLIEFDAT = false;
                     List<DataRow> dwData = new List<DataRow>();
                     ListWGSummary = new List<WGSummary>();
 
@@ -426,8 +426,8 @@ namespace WPFExcelReport
                         // merged AB50ABPOS table shows the same text as FACTORY in the totals.
                         string FACT = "FACTORY";
                         //源数据中的中文部分是按"ISO-8859-1"编码的，现在要把它转化为"gb2312"，转化后将其替换掉
-                        byte[] utfBytes = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwRow[FACT].ToString().Trim());
-                        string tempstr = System.Text.Encoding.GetEncoding("gb2312").GetString(utfBytes);
+                        byte[] gb2312Bytes = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwRow[FACT].ToString().Trim());
+                        string tempstr = System.Text.Encoding.GetEncoding("gb2312").GetString(gb2312Bytes);
                         dwRow[FACT] = tempstr;
 
                         tmpFACTORY = tempstr;
@@ -438,17 +438,17 @@ namespace WPFExcelReport
                         var entries = from DataRow dwTemp in tbAB50OUTPUT.AsEnumerable()
                                       where dwTemp["LSLIEFNR"].ToString() == tmpLSLIEFNR 
                                       select dwTemp;
-                        HasDE10 = false;
+                        HasSupplierRow = false;
                         foreach( DataRow entry in entries )
                         {
                             dtTemp=entry;
-                            HasDE10 = true;
+                            HasSupplierRow = true;
                         }            
 
 
                         // A new supplier row starts every counter at zero, because the increments
                         // below read the old value back through Convert.
-                        if (!HasDE10)
+                        if (!HasSupplierRow)
                         {
                             dtTemp = tbAB50OUTPUT.NewRow();
                             //初始化
@@ -464,7 +464,7 @@ namespace WPFExcelReport
   
                         }
 
-                        HasABPOS = false;
+                        HasLIEFDAT = false;
                         HasERLDAT = false;
                         //注意类型转换
                         intLIEFDATYear = 0;
@@ -486,7 +486,7 @@ namespace WPFExcelReport
                             intLIEFDATDay = System.Convert.ToInt16(strLIEFDAT.Substring(6, 2));
                             dateLIEFDAT = new DateTime(intLIEFDATYear, intLIEFDATMonth, intLIEFDATDay);
                         
-                            HasABPOS = true;
+                            HasLIEFDAT = true;
                         }
                         strERLDAT = dwRow["ABPERLDAT"].ToString();
                         //實際入庫日期有值
@@ -526,14 +526,14 @@ namespace WPFExcelReport
                             // The continue below skips the add at the end of the loop, so a
                             // supplier first seen with a small order must be added here or its
                             // totals are lost.
-                            if (!HasDE10)
+                            if (!HasSupplierRow)
                             {
                                 tbAB50OUTPUT.Rows.Add(dtTemp);
                             }
                             continue;
                         }
                         //若交期、入库日期都有值则汇总这个供方的 准时交货单数量/逾期交货单数量/提前交货单数量及天数
-                        if (HasABPOS && HasERLDAT)
+                        if (HasLIEFDAT && HasERLDAT)
                         {
                             //入库日期晚于交期为逾期，早于交期为提前
                             int ATAdate = (dateERLDAT - dateLIEFDAT).Days;
@@ -566,7 +566,7 @@ namespace WPFExcelReport
                         
                         }
 
-                        if (!HasDE10)
+                        if (!HasSupplierRow)
                         {
                            tbAB50OUTPUT.Rows.Add(dtTemp);
                         }
