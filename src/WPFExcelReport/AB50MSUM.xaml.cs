@@ -384,7 +384,7 @@ namespace WPFExcelReport
                 {
                     int intLIEFDATYear, intLIEFDATMonth, intLIEFDATDay;
                     int intERLDATYear,  intERLDATMonth, intERLDATDay;
-                    string tmpABPLIEFDAT = "",tmpABPERLDAT="", tmpFACTORY="", tmpLSLIEFNR = "";
+                    string tmpFACTORY="", tmpLSLIEFNR = "";
                     double tmpABPSOLLMENGE5=0;
   
                     DateTime dateLIEFDAT;
@@ -405,9 +405,8 @@ namespace WPFExcelReport
                     //查询结果初始化：清空前一次查询构成的内存表tbAB50OUTPUT
                     tbAB50OUTPUT.Clear();
 
-                    tmpABPLIEFDAT = "";tmpLSLIEFNR="";tmpFACTORY="";
+                    tmpLSLIEFNR="";tmpFACTORY="";
                     HasLIEFDAT = false;
-                    List<DataRow> dwData = new List<DataRow>();
                     ListWGSummary = new List<WGSummary>();
 
                     // Year and month are taken from the start date only, so a range across months
@@ -424,18 +423,17 @@ namespace WPFExcelReport
 
                         // The converted name is written back into the raw row as well, so the
                         // merged AB50ABPOS table shows the same text as FACTORY in the totals.
-                        string FACT = "FACTORY";
                         //源数据中的中文部分是按"ISO-8859-1"编码的，现在要把它转化为"gb2312"，转化后将其替换掉
-                        byte[] gb2312Bytes = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwRow[FACT].ToString().Trim());
+                        byte[] gb2312Bytes = System.Text.Encoding.GetEncoding("ISO-8859-1").GetBytes(dwRow["FACTORY"].ToString().Trim());
                         string tempstr = System.Text.Encoding.GetEncoding("gb2312").GetString(gb2312Bytes);
-                        dwRow[FACT] = tempstr;
+                        dwRow["FACTORY"] = tempstr;
 
                         tmpFACTORY = tempstr;
 
                         DataRow dtTemp = null;
               
                         //按供应商统计
-                        var entries = from DataRow dwTemp in tbAB50OUTPUT.AsEnumerable()
+                        var entries = from dwTemp in tbAB50OUTPUT.AsEnumerable()
                                       where dwTemp["LSLIEFNR"].ToString() == tmpLSLIEFNR 
                                       select dwTemp;
                         HasSupplierRow = false;
@@ -599,8 +597,6 @@ namespace WPFExcelReport
         /// <returns></returns>
         public DataSet BuildWBBST(DataRow dwUI)
         {
-            string rt = "查询完成";
-
             DataSet resultDataSet = new DataSet();
             DataSet t_retunrDataset = new DataSet();
 
@@ -662,14 +658,8 @@ namespace WPFExcelReport
 
         public void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
         {
-            int intRow; int intColumn;
-            double ldblTemp;
-            int liTemp;
-
             try
             {
-                intRow = xStart;
-                intColumn = yStart;
                 String supplierCode, strYear, strMonth;
                 //"AB50OUTPUT"是前面定义的内存表tbAB50OUTPUT
                 DataTable dtSUM = setSoruce.Tables["AB50OUTPUT"];
